@@ -1,0 +1,18 @@
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.TargetSettings;
+
+namespace PELTELOR.ElreVia.ObneLia
+{
+	[TypeGuid("{21513FC2-1E5B-4AE5-8BAD-17B6FDD7985C}")]
+	class LocalTargetSettings : ITargetSettingsUser
+	{
+		/// <summary>
+		/// Looked up afresh on every access from the target settings provider.
+		/// </summary>
+		internal static IRegisteredTargetSetting FixedAppName
+		{
+			get { return APEnvironment.TargetSettingsProvider.GetSetting("runtime_features\\fixed_app_name"); }
+		}
+	}
+}
