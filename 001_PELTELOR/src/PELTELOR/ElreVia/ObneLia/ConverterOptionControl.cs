@@ -2,13 +2,13 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.ObneLia;
+using _3S.ElreVia.Controls;
+using _3S.ElreVia.Controls.Collections;
+using _3S.ElreVia.Controls.Controls;
+using _3S.ElreVia.Core.OnlineHelp;
+using _3S.ElreVia.ObneLia;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	[AssociatedOnlineHelpTopic("core.ObneLia.Options.chm::/core_obnelia_options_home.htm")]
 	[AssociatedOnlineHelpTopic("elrevia.chm::/_cds_dlg_options_v23_convert.htm")]
@@ -113,7 +113,7 @@ namespace PELTELOR.ElreVia.ObneLia
 		private IContainer components = null;
 		private System.Windows.Forms.TabControl tabControl1;
 		private System.Windows.Forms.TabPage _DevicesTabPage;
-		private PELTELOR.ElreVia.Controls.Controls.TreeTableView _mappingListView;
+		private _3S.ElreVia.Controls.Controls.TreeTableView _mappingListView;
 		private System.Windows.Forms.Label _descriptionLabel;
 		private System.Windows.Forms.TabPage _VisualizationsTabPage;
 		private System.Windows.Forms.ComboBox _cbWebvisuImport;
@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.ObneLia
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ConverterOptionControl));
 			System.Windows.Forms.Label label1;
 			this.label4 = new System.Windows.Forms.Label();
-			this._mappingListView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
+			this._mappingListView = new _3S.ElreVia.Controls.Controls.TreeTableView();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this._DevicesTabPage = new System.Windows.Forms.TabPage();
 			this._VisualizationsTabPage = new System.Windows.Forms.TabPage();

@@ -2,13 +2,13 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Engine;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.OEMCustomization;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Options;
+using _3S.ElreVia.Core.Engine;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.OEMCustomization;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	[TypeGuid("{F9E00FF1-BFB5-45a1-BB44-C443FC4C25D8}")]
 	public class ConverterOptionEditor : IOptionEditor
@@ -35,7 +35,7 @@ namespace PELTELOR.ElreVia.ObneLia
 
 		public Icon SmallIcon
 		{
-			get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.ObneLia.Resources.Converter.ico"); }
+			get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.ObneLia.Resources.Converter.ico"); }
 		}
 
 		public Icon LargeIcon

@@ -1,12 +1,12 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Views;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Device;
+using _3S.ElreVia.Core.Views;
 using Microsoft.Win32;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	public abstract class DeviceMapper
 	{

@@ -2,18 +2,18 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
-using PELTELOR.ElreVia;
-using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.ElreVia;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.Controls;
+using _3S.ElreVia.Controls.Controls;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Device;
+using _3S.ElreVia.Core.Objects;
 
 using Microsoft.Win32;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	#region Mapping model
 
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.ObneLia
 		private void UpdateEntries(Hashtable htMappings)
 		{
 			// load map of .target files
-			IDictionary installedDevices = new Hashtable();
+			Hashtable installedDevices = new Hashtable();
 			RegistryKey key = Registry.LocalMachine.OpenSubKey(DeviceMapper.KEY_TARGETS);
 			if (key != null)
 			{

@@ -1,5 +1,5 @@
 using System;
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
     /// <summary>
     /// Guid for (some?) obejct factories

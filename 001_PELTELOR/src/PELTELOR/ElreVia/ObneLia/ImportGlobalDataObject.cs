@@ -1,21 +1,21 @@
-using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.TextList;
-using PELTELOR.ElreVia.UnitConversionObject;
-using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.WorkspaceObject;
+using _3S.ElreVia.ApplicationObject;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Options;
+using _3S.ElreVia.TextList;
+using _3S.ElreVia.UnitConversionObject;
+using _3S.ElreVia.VisualObject;
+using _3S.ElreVia.WorkspaceObject;
 
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
     /// <summary>
     /// Dummy object for import, which remembers the imported data in the project
@@ -891,6 +891,32 @@ namespace PELTELOR.ElreVia.ObneLia
 			userMgmt.GetUser().AddUserToObject(user, -1, userMgmt);
 			
 			group.AddMember( user );
+		}
+
+		private void CheckForUseCurrentVisu( int nProjectHandle )
+		{
+			if ( this.IsUseCurrentVisuSetIn23 )
+			{
+				Guid objGuidVisuMgr = FindVisualizationManagerObject(nProjectHandle);
+				if (objGuidVisuMgr != Guid.Empty)
+				{
+					IMetaObject mo = null;
+					try
+					{
+						mo = APEnvironment.ObjectMgr.GetObjectToModify(nProjectHandle, objGuidVisuMgr);
+						Debug.Assert(mo != null);
+						((IVisualManagerObject5)mo.Object).UseCurrentVisuVariable = true;
+					}
+					finally
+					{
+						if (mo != null)
+						{
+							APEnvironment.ObjectMgr.SetObject(mo, true);
+							mo = null;
+						}
+					}
+				}
+			}
 		}
 
 		private void CheckForVisuUserMgmt( int nProjectHandle )

@@ -1,9 +1,9 @@
 using System;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.Objects;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	[TypeGuidAttribute("{63A4E01A-A454-44f3-8B0C-7FA36AC735D8}")]
 	[StorageVersionAttribute("3.3.0.0")]

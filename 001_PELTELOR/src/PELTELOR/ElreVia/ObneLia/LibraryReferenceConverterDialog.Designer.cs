@@ -1,4 +1,4 @@
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	partial class LibraryReferenceConverterDialog
 	{

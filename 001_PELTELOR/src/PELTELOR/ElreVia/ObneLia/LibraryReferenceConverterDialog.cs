@@ -1,4 +1,4 @@
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	using System;
 	using System.Text;

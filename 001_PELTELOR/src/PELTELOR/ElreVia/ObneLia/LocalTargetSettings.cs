@@ -1,8 +1,8 @@
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.TargetSettings;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.TargetSettings;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	[TypeGuid("{21513FC2-1E5B-4AE5-8BAD-17B6FDD7985C}")]
 	class LocalTargetSettings : ITargetSettingsUser

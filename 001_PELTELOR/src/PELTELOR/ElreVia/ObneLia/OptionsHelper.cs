@@ -1,13 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.DeviceRepository;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.OEMCustomization;
+using _3S.ElreVia.Core.DeviceRepository;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Options;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.OEMCustomization;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	/// <summary>
 	/// Static access to the converter settings; DeviceMapping maps source to target device

@@ -1,9 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.DeviceObject;
+using _3S.ElreVia.DeviceObject;
 
-namespace PELTELOR.ElreVia.ObneLia
+namespace _3S.ElreVia.ObneLia
 {
 	/// <summary>
 	/// Dialog for selecting the target device of an interface instance

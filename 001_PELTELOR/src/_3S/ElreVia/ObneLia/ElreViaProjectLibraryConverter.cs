@@ -4,6 +4,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml;
 
 using _3S.ElreVia.ApplicationObject;
@@ -49,9 +50,183 @@ namespace _3S.ElreVia.ObneLia
         private static readonly Guid GUID_CNC_SET = new Guid("{2E9FCEEC-3D94-4d80-AC3F-7622E790E799}");
         private static readonly Guid GUID_CAM_OBJ = new Guid("{FEA841A8-CB28-421c-8D22-C7226C528B66}");
 
+        /// <summary>
+        /// The answers of the library reference dialog that the user asked to remember, by library
+        /// path, for the rest of this run.
+        /// </summary>
+        internal static Dictionary<string, string> s_htRememberedLibraries = new Dictionary<string, string>();
+        private Guid _guidApplication = Guid.Empty;
+
         public ElreViaProjectLibraryConverter(ProjectType pt)
         {
             _projecttype = pt;
+        }
+
+        /// <summary>
+        /// Converts the 2.3 file into the project: reads it, replaces the legacy device by the
+        /// target device with its application, adds the global image pool, takes over the global
+        /// data, post-processes the alarm objects and inserts the referenced libraries.
+        /// </summary>
+        public ProjectConversionResult Convert(string stFileName, int nProjectHandle)
+        {
+            byte[] header = new byte[64];
+            int nLength;
+            using (FileStream stream = File.OpenRead(stFileName))
+            {
+                nLength = stream.Read(header, 0, header.Length);
+            }
+            if (GuessPasswordProtected(header, nLength))
+            {
+                APEnvironment.MessageStorage.AddMessage(MessageCategory, new ImportMessage(Severity.Error, String.Format(Resources.Error_ProjectPasswordProtected, stFileName)));
+                return ProjectConversionResult.Failed;
+            }
+
+            string stXml = ComponentManager.Singleton.GetSystemInstance<ILegacyReader>().ReadProjectAsXml(stFileName);
+            IXmlArchiveReader reader = (IXmlArchiveReader)ComponentManager.Singleton.CreateInstance(GUID_XMLARCHIVEREADER);
+            reader.ReadIntoProject(GetBytes(ConvertToUnicodeXml(stXml)), nProjectHandle);
+
+            ProjectConversionResult result = ProjectConversionResult.OK;
+            foreach (Guid guid in GetObjectsOfType<LegacyDevice>(nProjectHandle))
+            {
+                // A library project has no device.
+                if (_projecttype == ProjectType.Project)
+                {
+                    TargetDeviceDescription target = DeviceMapper.GetTargetDevice((LegacyDevice)APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, guid).Object);
+                    if (target != null && !target.IsEmpty && ConvertDevice(nProjectHandle, target) != ProjectConversionResult.OK)
+                        result = ProjectConversionResult.EventuallyFalse;
+                }
+                APEnvironment.ObjectMgr.RemoveObject(nProjectHandle, guid);
+            }
+
+            if (!APEnvironment.ObjectMgr.ExistsObject(nProjectHandle, GUID_GLOBALIMAGEPOOLOBJECT))
+            {
+                APEnvironment.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, GUID_GLOBALIMAGEPOOLOBJECT, APEnvironment.CreateGlobalImagePoolObject(), "GlobalImagePool", -1);
+            }
+
+            foreach (Guid guid in GetObjectsOfType<ImportGlobalDataObject>(nProjectHandle))
+            {
+                ((ImportGlobalDataObject)APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, guid).Object).HandleAfterImport(nProjectHandle);
+                APEnvironment.ObjectMgr.RemoveObject(nProjectHandle, guid);
+            }
+
+            foreach (Guid guid in APEnvironment.ObjectMgr.GetAllObjects(nProjectHandle))
+            {
+                // The post-processing removes some text lists, so each object is looked up afresh.
+                if (APEnvironment.ObjectMgr.ExistsObject(nProjectHandle, guid))
+                    AlarmImportPostProcessing.PostProcessAlarmObject(APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid));
+            }
+
+            foreach (Guid guid in GetObjectsOfType<LegacyLibrary>(nProjectHandle))
+            {
+                if (!ConvertLibraryReference(nProjectHandle, ((LegacyLibrary)APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, guid).Object).AbsolutePath))
+                    result = ProjectConversionResult.EventuallyFalse;
+                APEnvironment.ObjectMgr.RemoveObject(nProjectHandle, guid);
+            }
+            return result;
+        }
+
+        private Guid[] GetObjectsOfType<T>(int nProjectHandle)
+        {
+            return APEnvironment.ObjectMgr.GetAllObjects(nProjectHandle).Where(g => IsObjectOfType<T>(nProjectHandle, g)).ToArray();
+        }
+
+        /// <summary>
+        /// Adds the target device at top level. A PLC gets an application, into which the objects
+        /// of the POUs view are moved.
+        /// </summary>
+        private ProjectConversionResult ConvertDevice(int nProjectHandle, TargetDeviceDescription target)
+        {
+            IDeviceIdentification deviceId = APEnvironment.DeviceRepository.CreateDeviceIdentification(target.TypeId, target.DeviceId, target.Version);
+            IObjectFactory factory = APEnvironment.CreateDeviceObjectFactory();
+            IObject device = factory.Create(new string[] { target.TypeId.ToString(), target.DeviceId, target.Version });
+            Guid guidDevice = APEnvironment.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, Guid.NewGuid(), device, "Device", -1);
+            factory.ObjectCreated(nProjectHandle, guidDevice);
+            foreach (Guid guidPlcLogic in APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidDevice).SubObjectGuids)
+            {
+                if (IsObjectOfType<IPlcLogicObject>(nProjectHandle, guidPlcLogic))
+                {
+                    AddApplicationIfNecessary(deviceId, APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidPlcLogic));
+                    _guidApplication = APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidPlcLogic).SubObjectGuids.First(g => IsObjectOfType<IApplicationObject>(nProjectHandle, g));
+                    IStructuredView svPous = APEnvironment.ObjectMgr.GetStructuredView(nProjectHandle, GUID_SVPOUS);
+                    IStructuredView svDevices = APEnvironment.ObjectMgr.GetStructuredView(nProjectHandle, GUID_SVDEVICES);
+                    MoveNamedObjects(svPous, svDevices, svPous.RootNodes, svDevices.GetNode(_guidApplication));
+                }
+            }
+            return CheckCAMAndCNCObjects(nProjectHandle, target);
+        }
+
+        /// <summary>
+        /// Inserts the library for a 2.3 library reference: the answer remembered in this run, else
+        /// the newest installed candidate, else the user's choice. The library goes into the
+        /// application's library manager, or the top-level one where there is no application.
+        /// Returns false where the library could not be converted.
+        /// </summary>
+        private bool ConvertLibraryReference(int nProjectHandle, string stAbsolutePath)
+        {
+            string stLibrary;
+            if (!s_htRememberedLibraries.TryGetValue(stAbsolutePath, out stLibrary))
+            {
+                string[] candidates = FindNewestCandidatesForPlaceholder(Path.GetFileNameWithoutExtension(stAbsolutePath));
+                if (candidates.Length > 0)
+                {
+                    stLibrary = candidates[0];
+                }
+                else
+                {
+                    LibraryReferenceConverterDialog dlg = new LibraryReferenceConverterDialog();
+                    dlg.Initialize(stAbsolutePath);
+                    if (dlg.ShowDialog(APEnvironment.FrameForm) != DialogResult.OK)
+                    {
+                        // Cancelling aborts the whole conversion, as in the device dialog.
+                        throw new CancelledByUserException();
+                    }
+                    if (dlg.Method == LibraryReferenceConverterMethod.ConvertAndInstall)
+                    {
+                        stLibrary = ConvertAndInstallLibrary(stAbsolutePath);
+                        if (stLibrary == null)
+                            return false;
+                    }
+                    else if (dlg.Method == LibraryReferenceConverterMethod.UseInstalled)
+                    {
+                        stLibrary = dlg.LibraryName;
+                    }
+                    if (dlg.Remember)
+                        s_htRememberedLibraries[stAbsolutePath] = stLibrary;
+                }
+            }
+            if (stLibrary != null)
+            {
+                Guid guidLibMan = (_guidApplication != Guid.Empty) ? GetApplicationLibMan(nProjectHandle, _guidApplication)
+                    : GetObjectsOfType<ILibManObject>(nProjectHandle).First(g => APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, g).ParentObjectGuid == Guid.Empty);
+                TryToInsertLibrary(nProjectHandle, guidLibMan, stLibrary, false);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Converts the 2.3 library into a new library project and installs it. Returns the
+        /// installed library's display name, or null with an error message.
+        /// </summary>
+        private string ConvertAndInstallLibrary(string stAbsolutePath)
+        {
+            IProjectConverterFactory factory = (IProjectConverterFactory)ComponentManager.Singleton.CreateInstance(GUID_ELREVIALIBRARYCONVERTERFACTORY);
+            int nLibraryHandle = APEnvironment.ObjectMgr.CreateProject(Path.GetFileNameWithoutExtension(stAbsolutePath), factory.ProjectType);
+            s_nCallDepth++;
+            try
+            {
+                if (factory.Create().Convert(stAbsolutePath, nLibraryHandle) == ProjectConversionResult.Failed)
+                    return null;
+                return APEnvironment.ManagedLibraryMgr.InstallLibrary(nLibraryHandle).DisplayName;
+            }
+            catch (Exception ex) when (!(ex is CancelledByUserException))
+            {
+                APEnvironment.MessageStorage.AddMessage(MessageCategory, new ImportMessage(Severity.Error, String.Format(Resources.Error_LibraryNotConverted, stAbsolutePath, ex.Message)));
+                return null;
+            }
+            finally
+            {
+                s_nCallDepth--;
+            }
         }
 
         private void TryToInsertLibrary(int nProjectHandle, Guid objectGuid, string stLibrary, bool bSystemLibrary)
