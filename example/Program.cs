@@ -85,6 +85,7 @@ namespace ObneLiaExample
 			using (Form form = new Form())
 			{
 				Control control = editor.CreateControl();
+				System.Drawing.Size size = control.Size;
 				control.Dock = DockStyle.Fill;
 				Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Right };
 				Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
@@ -94,7 +95,7 @@ namespace ObneLiaExample
 				form.Controls.Add(control);
 				form.Controls.Add(buttons);
 				form.Text = editor.Name;
-				form.ClientSize = new System.Drawing.Size(control.Width, control.Height + buttons.Height);
+				form.ClientSize = new System.Drawing.Size(size.Width, size.Height + buttons.Height);
 				form.AcceptButton = okButton;
 				form.CancelButton = cancelButton;
 				if (form.ShowDialog() == DialogResult.OK)
