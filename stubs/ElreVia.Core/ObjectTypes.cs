@@ -229,7 +229,7 @@ namespace _3S.ElreVia.ImagePool
 
 		public IImagePoolItem AddImagePoolItem(string stFileName)
 		{
-			string stBase = Path.GetFileNameWithoutExtension(stFileName);
+			string stBase = Path.GetFileNameWithoutExtension(stFileName.Replace('\\', '/'));
 			string stId = stBase;
 			for (int i = 1; _items.Cast<ImagePoolItem>().Any(item => item.ID == stId); i++)
 				stId = stBase + "_" + i;
