@@ -190,7 +190,7 @@ namespace _3S.ElreVia.Core.ComponentModel
 
 			public Guid TypeGuid
 			{
-				get { return TypeGuidAttribute.FromType(Implementation).Guid; }
+				get { return Attributes.AttributeHelper.GetTypeGuid(Implementation); }
 			}
 		}
 

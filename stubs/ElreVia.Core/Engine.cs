@@ -115,7 +115,7 @@ namespace _3S.ElreVia.Core.OEMCustomization
 	}
 
 	/// <summary>
-	/// OEM presets, loaded from the installation data; SetValue with null removes a preset.
+	/// OEM presets by section and key; none is installed. SetValue with null removes a preset.
 	/// </summary>
 	public class OEMCustomizationImpl : IOEMCustomization
 	{

@@ -109,6 +109,8 @@ namespace _3S.ElreVia.LibManObject
 		public IManagedLibrary InstallLibrary(int nProjectHandle)
 		{
 			ObjectManager objectMgr = (ObjectManager)ObjectBase.ObjectMgr;
+			if (objectMgr.GetProjectType(nProjectHandle) != ProjectType.Library)
+				throw new ArgumentException("Only a library project can be installed");
 			IProjectInfoObject info = objectMgr.GetAllObjects(nProjectHandle).Select(g => objectMgr.GetObjectToRead(nProjectHandle, g).Object)
 				.OfType<IProjectInfoObject>().FirstOrDefault();
 			Func<string, string, string> value = (stKey, stDefault) => (info == null ? null : info.GetValue(stKey) as string) ?? stDefault;

@@ -40,8 +40,7 @@ namespace _3S.ElreVia.Core.Objects
 	public enum DuplicationMethod
 	{
 		NoCopy,
-		Reference,
-		Deep
+		Reference
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -169,7 +168,6 @@ namespace _3S.ElreVia.Core.Objects
 	public interface IObjectManager8 : IObjectManager
 	{
 		int CreateProject(string stName, ProjectType projectType);
-		ProjectType GetProjectType(int nProjectHandle);
 		IStructuredView GetStructuredView(int nProjectHandle, Guid structuredViewGuid);
 	}
 
@@ -196,7 +194,7 @@ namespace _3S.ElreVia.Core.Objects
 
 		public IObjectProperty GetProperty(Guid propertyTypeGuid)
 		{
-			return _properties.FirstOrDefault(p => TypeGuidAttribute.FromType(p.GetType()).Guid == propertyTypeGuid);
+			return _properties.FirstOrDefault(p => Attributes.AttributeHelper.GetTypeGuid(p.GetType()) == propertyTypeGuid);
 		}
 
 		public void AddProperty(IObjectProperty property)

@@ -1,6 +1,6 @@
 // Stand-in of the host IDE's start: registers the host services with the component model, loads the
-// plug-ins' types, loads the installation data (devices, libraries, OEM presets and the 2.3 targets,
-// which it writes to the registry as a 2.3 installation does), and hands in the resolvers.
+// plug-ins' types, loads the installation data (devices, libraries and the 2.3 targets, which it
+// writes to the registry as a 2.3 installation does), and hands in the resolvers.
 using System;
 using System.IO;
 using System.Reflection;

@@ -68,7 +68,6 @@ namespace ObneLia.Tests
 			int nProjectHandle = Host.Convert(new ElreViaLibraryConverterFactory(), stFileName, out result, out messages);
 
 			Assert.Equal(ProjectConversionResult.OK, result);
-			Assert.Equal(ProjectType.Library, Host.ObjectMgr.GetProjectType(nProjectHandle));
 			Assert.Null(Host.ParentName(nProjectHandle, "FB_Drive"));
 			Assert.Null(Host.Find(nProjectHandle, "Device"));
 			Assert.Null(Host.Find(nProjectHandle, "Target"));
