@@ -111,8 +111,8 @@ namespace _3S.ElreVia.LibManObject
 			ObjectManager objectMgr = (ObjectManager)ObjectBase.ObjectMgr;
 			if (objectMgr.GetProjectType(nProjectHandle) != ProjectType.Library)
 				throw new ArgumentException("Only a library project can be installed");
-			IProjectInfoObject info = objectMgr.GetAllObjects(nProjectHandle).Select(g => objectMgr.GetObjectToRead(nProjectHandle, g).Object)
-				.OfType<IProjectInfoObject>().FirstOrDefault();
+			IProjectInfoObject info = (IProjectInfoObject)ComponentManager.Singleton.GetSystemInstance<ObjectManagerUtilities.IObjectManagerUtilities>()
+				.GetAllObjects(nProjectHandle, typeof(IProjectInfoObject)).FirstOrDefault();
 			Func<string, string, string> value = (stKey, stDefault) => (info == null ? null : info.GetValue(stKey) as string) ?? stDefault;
 			string stTitle = value("Title", objectMgr.GetProjectName(nProjectHandle));
 			return Install(stTitle, value("Version", "1.0.0.0"), value("Company", "Unknown"), value("Placeholder", stTitle));

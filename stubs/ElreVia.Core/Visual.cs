@@ -314,20 +314,16 @@ namespace _3S.ElreVia.VisualObject
 		public void TryToInsertVisuUserMgmtLibrary(int nProjectHandle, Guid visuManagerGuid)
 		{
 			IObjectManager8 objectMgr = ObjectBase.ObjectMgr;
+			ObjectManagerUtilities.IObjectManagerUtilities utilities = ComponentManager.Singleton.GetSystemInstance<ObjectManagerUtilities.IObjectManagerUtilities>();
 			Guid parent = visuManagerGuid == Guid.Empty ? Guid.Empty : objectMgr.GetMetaObjectStub(nProjectHandle, visuManagerGuid).ParentObjectGuid;
-			while (true)
+			System.Collections.Generic.IList<IObject> libMans = utilities.GetAllObjects(nProjectHandle, typeof(LibManObject.ILibManObject), parent);
+			while (libMans.Count == 0 && parent != Guid.Empty)
 			{
-				Guid libMan = objectMgr.GetAllObjects(nProjectHandle).FirstOrDefault(g =>
-					objectMgr.GetMetaObjectStub(nProjectHandle, g).ParentObjectGuid == parent
-					&& objectMgr.GetObjectToRead(nProjectHandle, g).Object is LibManObject.ILibManObject);
-				if (libMan != Guid.Empty || parent == Guid.Empty)
-				{
-					if (libMan != Guid.Empty)
-						ComponentManager.Singleton.GetSystemInstance<LibManObject.ILibraryLoader6>().LoadLibrary(LIBRARY, nProjectHandle, libMan, false);
-					return;
-				}
 				parent = objectMgr.GetMetaObjectStub(nProjectHandle, parent).ParentObjectGuid;
+				libMans = utilities.GetAllObjects(nProjectHandle, typeof(LibManObject.ILibManObject), parent);
 			}
+			if (libMans.Count > 0)
+				ComponentManager.Singleton.GetSystemInstance<LibManObject.ILibraryLoader6>().LoadLibrary(LIBRARY, nProjectHandle, libMans[0].MetaObject.ObjectGuid, false);
 		}
 	}
 }

@@ -197,7 +197,7 @@ namespace _3S.ElreVia.ObneLia
             if (stLibrary != null)
             {
                 Guid guidLibMan = (_guidApplication != Guid.Empty) ? GetApplicationLibMan(nProjectHandle, _guidApplication)
-                    : GetObjectsOfType<ILibManObject>(nProjectHandle).First(g => APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, g).ParentObjectGuid == Guid.Empty);
+                    : APEnvironment.ObjectMgrUtilities.GetAllObjects(nProjectHandle, typeof(ILibManObject), Guid.Empty)[0].MetaObject.ObjectGuid;
                 TryToInsertLibrary(nProjectHandle, guidLibMan, stLibrary, false);
             }
             return true;
