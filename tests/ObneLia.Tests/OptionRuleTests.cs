@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using _3S.ElreVia.Core.OEMCustomization;
 using _3S.ElreVia.ObneLia;
 using Xunit;
@@ -87,6 +88,36 @@ namespace ObneLia.Tests
 			finally
 			{
 				OptionsHelper.DeviceMapping = htOld;
+			}
+		}
+
+		[Fact]
+		public void TargetDeviceDialogStaysOpenOnOkWithoutASelection()
+		{
+			using (TargetDeviceDialog dlg = new TargetDeviceDialog())
+			using (Timer timer = new Timer { Interval = 200 })
+			{
+				// "no device" first enables OK; checking "Select a device" by keyboard leaves it enabled
+				dlg.Initialize(new TargetDeviceDescription());
+				bool bOpen = false;
+				int nTicks = 0;
+				timer.Tick += delegate
+				{
+					if (++nTicks == 1)
+					{
+						((RadioButton)dlg.Controls.Find("_selectRadioButton", true)[0]).Checked = true;
+						((Button)dlg.Controls.Find("_btnOK", true)[0]).PerformClick();
+					}
+					else
+					{
+						timer.Stop();
+						bOpen = dlg.Visible;
+						dlg.Close();
+					}
+				};
+				timer.Start();
+				dlg.ShowDialog();
+				Assert.True(bOpen);
 			}
 		}
 	}

@@ -130,7 +130,6 @@ namespace _3S.ElreVia.ObneLia
 			// _okButton
 			// 
 			this.AcceptButton = this._okButton;
-			this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			componentResourceManager.ApplyResources(this._okButton, "_okButton");
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;

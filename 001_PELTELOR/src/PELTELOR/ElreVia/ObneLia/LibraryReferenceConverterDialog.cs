@@ -128,9 +128,6 @@ namespace _3S.ElreVia.ObneLia
 				{
 					APEnvironment.Engine.MessageService.Error(APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "LibraryRequired"));
 					_browseButton.Focus();
-					// The OK button carries DialogResult.OK, so resetting it to None keeps the
-					// dialog open until a library is chosen.
-					DialogResult = DialogResult.None;
 					return;
 				}
 			}
@@ -140,6 +137,7 @@ namespace _3S.ElreVia.ObneLia
 			}
 			// Cancel never reaches this handler, so a fresh dialog then reports Remember as false.
 			_bRemember = _rememberCheckBox.Checked;
+			DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>

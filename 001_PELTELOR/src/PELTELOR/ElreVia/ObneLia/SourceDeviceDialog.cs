@@ -64,7 +64,6 @@ namespace _3S.ElreVia.ObneLia
 			{
 				_sourceListView.Focus();
 				// Nothing is selected, so the dialog stays open.
-				this.DialogResult = DialogResult.None;
 			}
 		}
 		#endregion Event Handler
@@ -122,7 +121,6 @@ namespace _3S.ElreVia.ObneLia
 			// _btnOK
 			// 
 			resources.ApplyResources(this._btnOK, "_btnOK");
-			this._btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this._btnOK.Name = "_btnOK";
 			this._btnOK.Click += new System.EventHandler(this._btnOK_Click);
 			// 

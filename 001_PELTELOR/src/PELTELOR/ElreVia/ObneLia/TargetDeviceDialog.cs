@@ -96,9 +96,6 @@ namespace _3S.ElreVia.ObneLia
 				else
 				{
 					_catalogue.Control.Focus();
-					// The designer gives _btnOK a DialogResult of OK, so a click would close the
-					// form. Resetting it to None keeps the dialog open while nothing is selected.
-					this.DialogResult = DialogResult.None;
 				}
 			}
 			else
@@ -201,7 +198,6 @@ namespace _3S.ElreVia.ObneLia
 			// _btnOK
 			// 
 			resources.ApplyResources(this._btnOK, "_btnOK");
-			this._btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this._btnOK.Name = "_btnOK";
 			this._btnOK.Click += new System.EventHandler(this._btnOK_Click);
 			// 

@@ -80,9 +80,6 @@ namespace _3S.ElreVia.ObneLia
 				{
 					APEnvironment.Engine.MessageService.Error(Strings.DeviceRequired);
 					_browseButton.Focus();
-					// The OK button carries DialogResult.OK, so resetting it to None keeps the
-					// dialog open until a target is chosen.
-					DialogResult		= DialogResult.None;
 					return;
 				}
 			}
@@ -92,6 +89,7 @@ namespace _3S.ElreVia.ObneLia
 			// Reached only when OK closes the dialog; on Cancel, Remember stays false and Target
 			// may still hold a browsed device.
 			_bRemember					= _rememberCheckBox.Checked;
+			DialogResult				= DialogResult.OK;
 		}
 
 		private void _browseButton_Click(object sender, EventArgs e)
@@ -181,7 +179,6 @@ namespace _3S.ElreVia.ObneLia
 			_cancelButton.Name					= "_cancelButton";
 			_cancelButton.UseVisualStyleBackColor = true;
 			
-			_okButton.DialogResult				= DialogResult.OK;
 			resources.ApplyResources(_okButton, "_okButton");
 			_okButton.Name						= "_okButton";
 			_okButton.UseVisualStyleBackColor	= true;
