@@ -125,7 +125,8 @@ namespace _3S.ElreVia.Core.ComponentModel
 
 		/// <summary>
 		/// Fills every property of the target that carries an injection attribute, then calls
-		/// InjectionComplete. A provider gives null where nothing is registered.
+		/// InjectionComplete. A provider gives null where nothing is registered; an optional injection
+		/// is then left null itself.
 		/// </summary>
 		public void InjectDependencies(object target, Type t)
 		{
@@ -136,6 +137,8 @@ namespace _3S.ElreVia.Core.ComponentModel
 				if (single != null)
 				{
 					Type tService = pi.PropertyType.GetGenericArguments()[0];
+					if (single.Optional && GetFirstImplementation(tService) == null)
+						continue;
 					// where several implementations serve one type, the provider's name picks one
 					string stName = pi.Name.EndsWith("Provider") ? pi.Name.Substring(0, pi.Name.Length - "Provider".Length) : pi.Name;
 					Type tProvider = single.Shared ? typeof(SharedProvider<>) : typeof(SingleProvider<>);

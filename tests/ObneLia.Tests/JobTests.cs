@@ -111,6 +111,13 @@ namespace ObneLia.Tests
 			// what is stored is in the options file, for the next start
 			Hashtable htStored = (Hashtable)new OptionStorage().GetRootKey(OptionRoot.Custom).CreateSubKey(OptionsHelper.SUB_KEY)["DeviceMapping"];
 			Assert.Equal("1000 0002", ((TargetDeviceDescription)htStored[source]).DeviceId);
+			// a mapped source picked in the new row replaces the old row instead of doubling it
+			((MappingNode)model.Sentinel.GetChild(model.Sentinel.ChildCount - 1)).SetValue(MappingModel.COLIDX_SOURCE, source);
+			int nRows = 0;
+			for (int i = 0; i < model.Sentinel.ChildCount; i++)
+				if (((MappingNode)model.Sentinel.GetChild(i)).Source.Equals(source))
+					nRows++;
+			Assert.Equal(1, nRows);
 
 			for (int i = 0; i < model.Sentinel.ChildCount; i++)
 				if (((MappingNode)model.Sentinel.GetChild(i)).Source.Equals(source))

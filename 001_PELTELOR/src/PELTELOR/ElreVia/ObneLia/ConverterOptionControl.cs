@@ -106,6 +106,9 @@ namespace _3S.ElreVia.ObneLia
 			if (disposing && (components != null)) {
 				components.Dispose();
 			}
+			if (disposing && (_italicFont != null)) {
+				_italicFont.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -92,7 +92,7 @@ namespace _3S.ElreVia.ObneLia
 			source.Id = legacy.Id;
 			source.Version = legacy.Version;
 
-			RegistryKey rootkey = Registry.LocalMachine.OpenSubKey(KEY_TARGETS);
+			using RegistryKey rootkey = Registry.LocalMachine.OpenSubKey(KEY_TARGETS);
 			if (rootkey != null)
 			{
 				string[] skeys = rootkey.GetSubKeyNames();
@@ -100,7 +100,7 @@ namespace _3S.ElreVia.ObneLia
 				{
 					try
 					{
-						RegistryKey key = rootkey.OpenSubKey(skey);
+						using RegistryKey key = rootkey.OpenSubKey(skey);
 						SourceDeviceDescription candidate = GetSourceDevice(key);
 						if (candidate != null && candidate.Equals(source) == true)
 						{

@@ -104,6 +104,14 @@ namespace _3S.ElreVia.ObneLia
 			// remove old
 			_htMapping.Remove(node.Source);
 			this.UnderlyingModel.RemoveRootNode(node);
+			// a row that already maps the new source gives way, as its mapping is replaced
+			for(int i = this.UnderlyingModel.Sentinel.ChildCount - 1; i >= 0; i--)
+			{
+				if(((MappingNode) this.UnderlyingModel.Sentinel.GetChild(i)).Source.Equals(source))
+				{
+					this.UnderlyingModel.RemoveRootNode((MappingNode) this.UnderlyingModel.Sentinel.GetChild(i));
+				}
+			}
 			
 			// add new
 			_htMapping[source] = node.Target;
@@ -163,7 +171,7 @@ namespace _3S.ElreVia.ObneLia
 		{
 			// load map of .target files
 			Hashtable installedDevices = new Hashtable();
-			RegistryKey key = Registry.LocalMachine.OpenSubKey(DeviceMapper.KEY_TARGETS);
+			using RegistryKey key = Registry.LocalMachine.OpenSubKey(DeviceMapper.KEY_TARGETS);
 			if (key != null)
 			{
 				string[] rgTypes = key.GetSubKeyNames();
@@ -173,7 +181,8 @@ namespace _3S.ElreVia.ObneLia
 					// the rest of the list from loading.
 					try
 					{
-						SourceDeviceDescription source = DeviceMapper.GetSourceDevice(key.OpenSubKey(id));
+						using RegistryKey subkey = key.OpenSubKey(id);
+						SourceDeviceDescription source = DeviceMapper.GetSourceDevice(subkey);
 						if (source != null)
 						{
 							installedDevices[source] = source;
@@ -412,7 +421,7 @@ namespace _3S.ElreVia.ObneLia
 			
 			// The choice happens in a modal dialog; cancelling returns the unchanged cell value.
 			object oEditValue = null;
-			SourceDeviceDialog dlgSource = new SourceDeviceDialog();
+			using SourceDeviceDialog dlgSource = new SourceDeviceDialog();
 			dlgSource.Initialize(node.CellValues[nColumnIndex] as SourceDeviceDescription);
 			if(dlgSource.ShowDialog(view) == DialogResult.OK)
 			{
@@ -464,7 +473,7 @@ namespace _3S.ElreVia.ObneLia
 			}
 			
 			object oEditValue = null;
-			TargetDeviceDialog dlgTarget = new TargetDeviceDialog();
+			using TargetDeviceDialog dlgTarget = new TargetDeviceDialog();
 			dlgTarget.Initialize(node.CellValues[nColumnIndex] as TargetDeviceDescription);
 			if(dlgTarget.ShowDialog(view) == DialogResult.OK)
 			{
@@ -856,7 +865,7 @@ namespace _3S.ElreVia.ObneLia
 				TextBoxTreeTableViewEditor.TextBox, false);
 
 			// load map of .target files
-			RegistryKey key = Registry.LocalMachine.OpenSubKey(DeviceMapper.KEY_TARGETS);
+			using RegistryKey key = Registry.LocalMachine.OpenSubKey(DeviceMapper.KEY_TARGETS);
 			if (key != null)
 			{
 				string[] rgTypes = key.GetSubKeyNames();
@@ -865,7 +874,8 @@ namespace _3S.ElreVia.ObneLia
 					// A failing entry is skipped so the remaining targets are still listed.
 					try 
 					{
-						SourceDeviceDescription dd = DeviceMapper.GetSourceDevice(key.OpenSubKey(id));
+						using RegistryKey subkey = key.OpenSubKey(id);
+						SourceDeviceDescription dd = DeviceMapper.GetSourceDevice(subkey);
 						if (dd != null)
 						{
 							TargetNode node = new TargetNode(this, dd);

@@ -290,9 +290,11 @@ namespace _3S.ElreVia.ObneLia
 						bFlag = true;
 					}
 				}
-				catch ( Exception )
+				catch ( Exception ex )
 				{
-					//never mind! This options is not often needed
+					// The option is not often needed, so the conversion goes on, but the user is told.
+					String sMessage = "The Unicode string setting could not be converted: " + ex.Message;
+					APEnvironment.MessageStorage.AddMessage( ElreViaProjectLibraryConverter.MessageCategory, new ImportMessage(Severity.Warning, sMessage) );
 				}
 				finally
 				{

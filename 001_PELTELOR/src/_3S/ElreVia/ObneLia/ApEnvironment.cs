@@ -77,7 +77,7 @@ namespace _3S.ElreVia.ObneLia
         /// </summary>
         public static IProjectStructureEventListenerManager ProjectStructureEventListenerMgrOrNull
         {
-            get { return s_bag.Value.ProjectStructureEventListenerMgrProvider.Value; }
+            get { return s_bag.Value.ProjectStructureEventListenerMgrProvider?.Value; }
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace _3S.ElreVia.ObneLia
 
 		private void _browseButton_Click(object sender, EventArgs e)
 		{
-			TargetDeviceDialog dlg	= new TargetDeviceDialog();
+			using TargetDeviceDialog dlg	= new TargetDeviceDialog();
 			dlg.Initialize(null);
 			if(dlg.ShowDialog(this) == DialogResult.OK)
 			{
