@@ -207,7 +207,7 @@ namespace _3S.ElreVia.Core.ComponentModel
 			}
 
 			/// <summary>
-			/// Null where nothing is registered, as an optional injection allows.
+			/// Null where nothing is registered.
 			/// </summary>
 			public T Value
 			{
