@@ -286,7 +286,7 @@ namespace _3S.ElreVia.ObneLia
 
 
         /// <summary>
-        /// Lazy&amp;lt;T&amp;gt; with the default mode is thread safe, so the bag and its injection
+        /// Lazy&lt;T&gt; with the default mode is thread safe, so the bag and its injection
         /// are created exactly once, even if several threads touch APEnvironment at the same time.
         /// </summary>
         private static readonly System.Lazy<DependencyBag> s_bag = new System.Lazy<DependencyBag>(() => new DependencyBag());

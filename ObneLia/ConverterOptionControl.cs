@@ -23,8 +23,8 @@ namespace _3S.ElreVia.ObneLia
 			_mappingListView.Model = new MappingModel();
 			// The columns split the view width two to one. A 300-pixel view gives 200 and 100, and
 			// integer division can leave a pixel over.
-			_mappingListView.Columns[0].Width = 2 * _mappingListView.Width / 3;
-			_mappingListView.Columns[1].Width = _mappingListView.Width / 3;
+			_mappingListView.Columns[MappingModel.COLIDX_SOURCE].Width = 2 * _mappingListView.Width / 3;
+			_mappingListView.Columns[MappingModel.COLIDX_TARGET].Width = _mappingListView.Width / 3;
 		}
 
 		private void _mappingListView_KeyDown(object sender, KeyEventArgs e)

@@ -34,8 +34,8 @@ namespace _3S.ElreVia.ObneLia
 					return t;
 				}
 
-				IDeviceIdentification deviceIdentificaton = APEnvironment.DeviceRepository.CreateDeviceIdentification(t.TypeId, t.DeviceId, t.Version);
-				if (APEnvironment.DeviceRepository.GetDevice(deviceIdentificaton) != null)
+				IDeviceIdentification deviceIdentification = APEnvironment.DeviceRepository.CreateDeviceIdentification(t.TypeId, t.DeviceId, t.Version);
+				if (APEnvironment.DeviceRepository.GetDevice(deviceIdentification) != null)
 				{
 					return t;
 				}
@@ -49,8 +49,7 @@ namespace _3S.ElreVia.ObneLia
 				DeviceConverterDialog dlg = new DeviceConverterDialog();
 				dlg.Initialize(source);
 
-				IWinFormWrapper owner = APEnvironment.FrameForm;
-				if (dlg.ShowDialog(owner) != DialogResult.OK)
+				if (dlg.ShowDialog(APEnvironment.FrameForm) != DialogResult.OK)
 				{
 					// Cancelling aborts the whole conversion instead of returning null.
 					throw new CancelledByUserException();

@@ -109,7 +109,7 @@ namespace _3S.ElreVia.ObneLia
 			{
 				if(((MappingNode) this.UnderlyingModel.Sentinel.GetChild(i)).Source.Equals(source))
 				{
-					this.UnderlyingModel.RemoveRootNode((MappingNode) this.UnderlyingModel.Sentinel.GetChild(i));
+					this.UnderlyingModel.RemoveRootNode(this.UnderlyingModel.Sentinel.GetChild(i));
 				}
 			}
 			

@@ -348,14 +348,11 @@ namespace _3S.ElreVia.ObneLia
             }
 
             List<string> builtDisplayNames = new List<string>();
-            foreach (KeyValuePair<string, Version> hmm in newestPerName)
+            foreach (KeyValuePair<string, Version> entry in newestPerName)
             {
-                string name = hmm.Key;
-                Version version = hmm.Value;
                 // The key holds only one "*", which sits in the version slot. A "*" inside the
                 // title or company would also be replaced.
-                string displayName = name.Replace("*", version.ToString());
-                builtDisplayNames.Add(displayName);
+                builtDisplayNames.Add(entry.Key.Replace("*", entry.Value.ToString()));
             }
 
             builtDisplayNames.Sort();
@@ -496,8 +493,7 @@ namespace _3S.ElreVia.ObneLia
         /// </summary>
         private static TypeGuidAttribute GetTypeGuid(Type t)
         {
-            Type attrType = typeof(_3S.ElreVia.Core.Components.TypeGuidAttribute);
-            object[] attrs = t.GetCustomAttributes(attrType, false);
+            object[] attrs = t.GetCustomAttributes(typeof(TypeGuidAttribute), false);
             if (attrs == null || attrs.Length == 0)
             {
                 return null;
@@ -579,11 +575,10 @@ namespace _3S.ElreVia.ObneLia
             {
                 if(node.IsFolder)
                 {
-                    IFolderObject efld = APEnvironment.CreateFolderObject();
-                    efld.StructuredViewGuid = GUID_SVDEVICES;
+                    IFolderObject folder = APEnvironment.CreateFolderObject();
+                    folder.StructuredViewGuid = GUID_SVDEVICES;
                     Guid guid = Guid.NewGuid();
-                    string nodeName = node.Name;
-                    dst.AddObject(guid, efld, nodeName, -1);
+                    dst.AddObject(guid, folder, node.Name, -1);
                     // The children are moved into the new folder before the source folder is
                     // removed, because removing the folder first would take its children with it.
                     MoveNamedObjects(svsrc, svdst, node.Children, svdst.GetNode(guid));

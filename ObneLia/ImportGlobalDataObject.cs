@@ -82,18 +82,18 @@ namespace _3S.ElreVia.ObneLia
         /// </summary>
         private bool IsFeatureActiveIn23(String stKey)
         {
-            String astrUseCurVisu = _htData[stKey] as String;
-            bool bUseCurVisu;
-            return astrUseCurVisu != null
-                && bool.TryParse(astrUseCurVisu, out bUseCurVisu)
-                && bUseCurVisu;
+            String stValue = _htData[stKey] as String;
+            bool bValue;
+            return stValue != null
+                && bool.TryParse(stValue, out bValue)
+                && bValue;
         }
 
         private bool IsWebVisuActiveIn23
         {
             get
             {
-                return this.IsFeatureActiveIn23("TargetSettings.WebVisuActive"); ;
+                return this.IsFeatureActiveIn23("TargetSettings.WebVisuActive");
             }
         }
 
@@ -101,7 +101,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return this.IsFeatureActiveIn23("TargetSettings.TargetVisuActive"); ;
+                return this.IsFeatureActiveIn23("TargetSettings.TargetVisuActive");
             }
         }
 
@@ -211,9 +211,7 @@ namespace _3S.ElreVia.ObneLia
 								    lDefines.Add(ImportGlobalDataObject.VISU_USEWSTRING);
 								}
 
-								String[] astNewDefines = lDefines.ToArray();
-								String stNewDefines = String.Join(",", astNewDefines);
-								properties.CompilerDefines = stNewDefines;
+								properties.CompilerDefines = String.Join(",", lDefines.ToArray());
 
 							    // The object is marked dirty even when the define was already
 							    // present and the text is only rejoined unchanged.
@@ -234,9 +232,7 @@ namespace _3S.ElreVia.ObneLia
 										lDefines.Add(stdefine);
 								}
 
-							    String[] astNewDefines = lDefines.ToArray();
-								String stNewDefines = String.Join(",", astNewDefines);
-								properties.CompilerDefines = stNewDefines;
+							    properties.CompilerDefines = String.Join(",", lDefines.ToArray());
 							    
 							    bDirtyFlag = true;
 
@@ -379,7 +375,7 @@ namespace _3S.ElreVia.ObneLia
                     // implement the second interface; StartVisu is set either way.
                     if (settings2 != null)//sever priority is avaliable?
                     {
-                        int pvisuPriority = 0;
+                        int nValue = 0;
                         // The input task values take precedence. The task priority overrides the
                         // input priority only when both values parse, and the plain cycle time
                         // always sets UpdateRate.
@@ -387,44 +383,44 @@ namespace _3S.ElreVia.ObneLia
                         {
                             // The stored values are cast to String, so a non-string value in the
                             // data throws InvalidCastException here.
-                            if (Int32.TryParse((String)pvisuInputTaskPriority, out pvisuPriority))
+                            if (Int32.TryParse((String)pvisuInputTaskPriority, out nValue))
                             {
-                                int pOldvisuPriority = pvisuPriority;
+                                int nInputTaskPriority = nValue;
                                 if (pvisuTaskPriority != null)
                                 {
-                                    if (Int32.TryParse((String)pvisuTaskPriority, out pvisuPriority))
-                                        settings2.VisuTaskPriority = pvisuPriority;
+                                    if (Int32.TryParse((String)pvisuTaskPriority, out nValue))
+                                        settings2.VisuTaskPriority = nValue;
                                     else
-                                        settings2.VisuTaskPriority = pOldvisuPriority;
+                                        settings2.VisuTaskPriority = nInputTaskPriority;
                                 }
                                 else
-                                    settings2.VisuTaskPriority = pvisuPriority;
+                                    settings2.VisuTaskPriority = nValue;
                             }
-                            if (Int32.TryParse((String)pvisuInputTaskCycleTime, out pvisuPriority))//only use pvisuTaskCycleTime if set, else use input prio
+                            if (Int32.TryParse((String)pvisuInputTaskCycleTime, out nValue))//only use pvisuTaskCycleTime if set, else use input prio
                             {
-                                settings2.VisuTaskCycleTime = pvisuPriority;
+                                settings2.VisuTaskCycleTime = nValue;
                             }
 
-                            if (pvisuTaskCycleTime != null && Int32.TryParse((String)pvisuTaskCycleTime, out pvisuPriority))
+                            if (pvisuTaskCycleTime != null && Int32.TryParse((String)pvisuTaskCycleTime, out nValue))
                             {
-                                settings.UpdateRate = pvisuPriority;
+                                settings.UpdateRate = nValue;
                             }
                         }
                         else if (pvisuTaskPriority != null && pvisuTaskCycleTime != null)//else, if only priority and cycletime is given, do this
                         {
-                            if (Int32.TryParse((String)pvisuTaskPriority, out pvisuPriority))
+                            if (Int32.TryParse((String)pvisuTaskPriority, out nValue))
                             {
-                                settings2.VisuTaskPriority = pvisuPriority;
+                                settings2.VisuTaskPriority = nValue;
                             }
-                            if (Int32.TryParse((String)pvisuTaskCycleTime, out pvisuPriority))
+                            if (Int32.TryParse((String)pvisuTaskCycleTime, out nValue))
                             {
-                                settings2.VisuTaskCycleTime = pvisuPriority;
+                                settings2.VisuTaskCycleTime = nValue;
                             }
                             // The cycle time is used twice, for the task cycle time and for the
                             // update rate.
-                            if (Int32.TryParse((String)pvisuTaskCycleTime, out pvisuPriority))
+                            if (Int32.TryParse((String)pvisuTaskCycleTime, out nValue))
                             {
-                                settings.UpdateRate = pvisuPriority;
+                                settings.UpdateRate = nValue;
                             }
                         }
                     }
@@ -651,14 +647,14 @@ namespace _3S.ElreVia.ObneLia
 		/// <exception cref="Exception">Object could not be retrieved</exception>
 		private void CheckForNotSupportedAlarmTableAcknowledgeVariables(int nProjectHandle)
 		{
-			const string ksColumns = "Project.UnsupportedAlarmTableVariable";
+			const string ksVariable = "Project.UnsupportedAlarmTableVariable";
 
 			foreach ( object o in _htData.Keys )
 			{
 				if ( o is string )
 				{
 					String sO = (String)o;
-					if ( sO.StartsWith( ksColumns ) )
+					if ( sO.StartsWith( ksVariable ) )
 					{
 						String sAlarmTableIdentifier = null;
 						String sTextClass = null;
@@ -671,13 +667,13 @@ namespace _3S.ElreVia.ObneLia
 							sAlarmTableIdentifier = sTmps[1];
 							sTextClass = sTmps[2];
 						
-							int iColumns = 0;
-							if (int.TryParse(sTmps[3], out iColumns))
+							int iNumberButton = 0;
+							if (int.TryParse(sTmps[3], out iNumberButton))
 							{
 								// Start gets the obsolete message, which names Stop as the
 								// alternative; the reset buttons name their confirm counterparts
 								// as replacements.
-								switch ((AlarmButtonPressed)iColumns)
+								switch ((AlarmButtonPressed)iNumberButton)
 								{
 								case AlarmButtonPressed.SBA_START:
 									sTextDataType = Strings.AlarmTableVariableType_Start;
@@ -696,16 +692,16 @@ namespace _3S.ElreVia.ObneLia
 
 						if (sTextDataType != null )
 						{
-							string imp;
+							string sMessage;
 							if ( sReplacementType == null )
 							{
-								imp = String.Format(Strings.ObsoleteAlarmVariableType, sAlarmTableIdentifier, sTextClass, sTextDataType, Strings.AlarmTableVariableType_Stop);
+								sMessage = String.Format(Strings.ObsoleteAlarmVariableType, sAlarmTableIdentifier, sTextClass, sTextDataType, Strings.AlarmTableVariableType_Stop);
 							}
 							else
 							{
-								imp = String.Format(Strings.NotSupportedAlarmVariableType, sAlarmTableIdentifier, sTextClass, sTextDataType, sReplacementType);
+								sMessage = String.Format(Strings.NotSupportedAlarmVariableType, sAlarmTableIdentifier, sTextClass, sTextDataType, sReplacementType);
 							}
-							APEnvironment.MessageStorage.AddMessage( ElreViaProjectLibraryConverter.MessageCategory, new ImportMessage(Severity.Warning, imp) );
+							APEnvironment.MessageStorage.AddMessage( ElreViaProjectLibraryConverter.MessageCategory, new ImportMessage(Severity.Warning, sMessage) );
 						}
 					}
 				}
@@ -719,14 +715,14 @@ namespace _3S.ElreVia.ObneLia
 		/// <exception cref="Exception">Object could not be retrieved</exception>
 		private void CheckForAlarmTableRunWizardHint(int nProjectHandle)
 		{
-			const string ksColumns = "Project.AlarmTableRunWizard";
+			const string ksRunWizard = "Project.AlarmTableRunWizard";
 
 			foreach ( object o in _htData.Keys )
 			{
 				if ( o is string )
 				{
 					String sO = (String)o;
-					if ( sO.StartsWith( ksColumns ) )
+					if ( sO.StartsWith( ksRunWizard ) )
 					{
 						String sAlarmTableIdentifier = null;
 						String sTextTable = null;
@@ -739,8 +735,7 @@ namespace _3S.ElreVia.ObneLia
 							sAlarmTableIdentifier = sTmps[1];
 							sTextTable = sTmps[2];
 						
-							string sMessage = null;
-							sMessage = String.Format(Strings.AlarmTableRunWizardHint, sAlarmTableIdentifier, sTextTable);
+							string sMessage = String.Format(Strings.AlarmTableRunWizardHint, sAlarmTableIdentifier, sTextTable);
 							APEnvironment.MessageStorage.AddMessage( ElreViaProjectLibraryConverter.MessageCategory, new ImportMessage(Severity.Information, sMessage) );
 						}
 					}
@@ -755,14 +750,14 @@ namespace _3S.ElreVia.ObneLia
 		/// <exception cref="Exception">Object could not be retrieved</exception>
 		private void CheckForRateOfChangeAlarms(int nProjectHandle)
 		{
-			const string ksAlarmActions = "Project.RateOfChange";
+			const string ksRateOfChange = "Project.RateOfChange";
 
 			foreach ( object o in _htData.Keys )
 			{
 				if ( o is string )
 				{
 					String sO = (String)o;
-					if ( sO.StartsWith( ksAlarmActions ) )
+					if ( sO.StartsWith( ksRateOfChange ) )
 					{
 						// Tab separated as prefix, alarm identifier and alarm name; the name comes
 						// first in the formatted message.
@@ -946,8 +941,7 @@ namespace _3S.ElreVia.ObneLia
 						{
 							try
 							{
-								IObject o = APEnvironment.CreateGlobalTextListObject();
-								APEnvironment.ObjectMgr.AddObject (nProjectHandle, Guid.Empty, ElreViaProjectLibraryConverter.GUID_GLOBALTEXTLISTOBJECT, o, "GlobalTextList");
+								APEnvironment.ObjectMgr.AddObject (nProjectHandle, Guid.Empty, ElreViaProjectLibraryConverter.GUID_GLOBALTEXTLISTOBJECT, APEnvironment.CreateGlobalTextListObject(), "GlobalTextList");
 								moTL = APEnvironment.ObjectMgr.GetObjectToModify(nProjectHandle, ElreViaProjectLibraryConverter.GUID_GLOBALTEXTLISTOBJECT);
 							}
 							catch ( Exception )

@@ -25,7 +25,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return ((IEngine)APEnvironment.Engine).ResourceManager.GetIcon(base.GetType(), "_3S.ElreVia.ObneLia.Resources.MessageCategory.ico");
+                return APEnvironment.Engine.ResourceManager.GetIcon(base.GetType(), "_3S.ElreVia.ObneLia.Resources.MessageCategory.ico");
             }
         }
 
@@ -33,7 +33,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return ((IEngine)APEnvironment.Engine).ResourceManager.GetString(typeof(Resources), "ImportMessageCategory");
+                return APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "ImportMessageCategory");
             }
         }
 

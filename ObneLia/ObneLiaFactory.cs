@@ -23,7 +23,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return ((IEngine)APEnvironment.Engine).ResourceManager.GetString(typeof(Resources), "ProjectFactoryName");
+                return APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "ProjectFactoryName");
             }
         }
 
@@ -31,7 +31,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return ((IEngine)APEnvironment.Engine).ResourceManager.GetString(typeof(Resources), "ProjectFileFilter");
+                return APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "ProjectFileFilter");
             }
         }
 
@@ -57,7 +57,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return ((IEngine)APEnvironment.Engine).ResourceManager.GetString(typeof(Resources), "LibraryFactoryName");
+                return APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "LibraryFactoryName");
             }
         }
 
@@ -65,7 +65,7 @@ namespace _3S.ElreVia.ObneLia
         {
             get
             {
-                return ((IEngine)APEnvironment.Engine).ResourceManager.GetString(typeof(Resources), "LibraryFileFilter");
+                return APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "LibraryFileFilter");
             }
         }
 

@@ -43,9 +43,8 @@ namespace _3S.ElreVia.ObneLia
 						// Transform the strings to objects.  
 						foreach (var entry in customOEM)
 						{
-							var kvp = new KeyValuePair<string, string>(entry.Key, entry.Value);
-							var keyDesc = CreateSourceDeviceDescription(kvp.Key);
-							var valueDesc = CreateTargetDeviceDescription(kvp.Value);
+							var keyDesc = CreateSourceDeviceDescription(entry.Key);
+							var valueDesc = CreateTargetDeviceDescription(entry.Value);
 
 							// Entries whose key does not parse are dropped; a null target is still
 							// stored as the value.
@@ -135,8 +134,7 @@ namespace _3S.ElreVia.ObneLia
 			// finds one.
 			if( !APEnvironment.ObjectMgr.ExistsObject(nProjectHandle, GUID_WORKSPACEOBJECT) )
 			{
-				var e = APEnvironment.CreateWorkspaceObject();
-				APEnvironment.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, GUID_WORKSPACEOBJECT, e, "Project Settings", -1);
+				APEnvironment.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, GUID_WORKSPACEOBJECT, APEnvironment.CreateWorkspaceObject(), "Project Settings", -1);
 			}
 
 			return APEnvironment.ObjectMgr.GetObjectToModify(nProjectHandle, GUID_WORKSPACEOBJECT);

@@ -81,15 +81,15 @@ namespace _3S.ElreVia.ObneLia
 		{
 			if (_selectRadioButton.Checked)
 			{
-				IDeviceDescription g = _catalogue.SelectedDevice;
-				if (null != g)
+				IDeviceDescription device = _catalogue.SelectedDevice;
+				if (null != device)
 				{
 					_target = new TargetDeviceDescription();
-					_target.DeviceId = g.DeviceIdentification.Id;
-					_target.TypeId = g.DeviceIdentification.Type;
-					_target.Version = g.DeviceIdentification.Version;
-					_target.DisplayName = g.DeviceInfo.Name;
-					_target.Vendor = g.DeviceInfo.Vendor;
+					_target.DeviceId = device.DeviceIdentification.Id;
+					_target.TypeId = device.DeviceIdentification.Type;
+					_target.Version = device.DeviceIdentification.Version;
+					_target.DisplayName = device.DeviceInfo.Name;
+					_target.Vendor = device.DeviceInfo.Vendor;
 					this.DialogResult = DialogResult.OK;
 					this.Close();
 				}
